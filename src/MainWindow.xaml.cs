@@ -114,6 +114,7 @@ namespace dorderex
 
             ctSettingsFilepath = Path.Combine(mainData.mainDirectoryPath, mainData.configFolder, "cts.cfg");
             ctDBFiles = Path.Combine(mainData.mainDirectoryPath, "FACT Database Files");
+            if (!Directory.Exists(ctDBFiles)) Directory.CreateDirectory(ctDBFiles);
             if (!File.Exists(ctSettingsFilepath))
             {
                 lddata = new LDData();
@@ -150,7 +151,6 @@ namespace dorderex
                 currentDbIndex = 0;
                 currentJobIndex = 0;
                 ucJobName.Text = dbList[currentDbIndex].jobList[currentJobIndex].name;
-                if (!Directory.Exists(ctDBFiles)) Directory.CreateDirectory(ctDBFiles);
                 ReadUnitAndChannelList();
 
                 AddOrUpdateDataGenField();
