@@ -241,6 +241,12 @@ namespace dorderex
                             break;
 
                         case State.stopped:
+                            if (list.Count > 0)
+                            {
+                                if (dbManager.AddRecordToDbFile(list, coiledTubingSettings, out message) == false)
+                                    MessageBox.Show(message);
+                                list.Clear();
+                            }
                             dataSenderStatus(dictionary.Translate(state.ToString()));
                             state = State.closed;
                             lastId = 0;

@@ -236,6 +236,8 @@ namespace dorderex
 
         private void ChooseJob()
         {
+            // The running generation belongs to the job that is replaced here.
+            Stop();
             try
             {
                 List<ServerIpAndPortType> serverList = null;
@@ -296,11 +298,13 @@ namespace dorderex
 
         private void cbShowModifiedData_Checked(object sender, RoutedEventArgs e)
         {
+            Stop();
             AddOrUpdateDataGenField();
         }
 
         private void cbShowModifiedData_Unchecked(object sender, RoutedEventArgs e)
         {
+            Stop();
             AddOrUpdateDataGenField();
         }
 
@@ -521,6 +525,7 @@ namespace dorderex
                                 Close();
                         }
                         btnStartFact.IsEnabled = true;
+                        FACT.Dispose();
                     }));
                 });
                 task_FactChecker.Start();

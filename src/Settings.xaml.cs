@@ -109,6 +109,7 @@ namespace dorderex
                     }
                     else
                     {
+                        ucsf.cbChannelName.Background = System.Windows.Media.Brushes.White;
                         bool isOK = false;
                         foreach (string[] s in ucsf.units)
                         {

@@ -1,7 +1,7 @@
 /*
  * Edits one coiled-tubing channel's settings through a row of controls tied to a CTFChannelData
  * passed in by the caller. The constructor picks the unit list by channel kind and fills the unit,
- * invert and enable controls. The Loaded handler then fills the device list from the job and
+ * invert and enable controls. The first Loaded then fills the device list from the job and
  * selects the device and channel recorded in ChannelData. The enable flag and unit key are written
  * straight into the shared CTFChannelData. Device, channel, invert and enable changes raise
  * SettingsChanged, with the changed control as sender.
@@ -82,6 +82,10 @@ namespace dorderex
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // Loaded fires again each time the row is put back into the list, so the devices are
+            // filled once.
+            Loaded -= UserControl_Loaded;
+
             // Devices are added in unitList order, so a combo index is also an index into
             // job.unitList, which cbUnitName_SelectionChanged relies on.
             for (int i = 0; i < job!.unitList.Count; i++)
