@@ -83,16 +83,16 @@ namespace dorderex
                     // "unknown" and both times stay DateTime.MinValue.
                     dbFilesList.Add(dbf);
 
-                    foreach (var job in dbList)
+                    foreach (var database in dbList)
                     {
                         // Lists are searched in dbList order, and the break keeps the first match.
-                        int index = job.jobList.FindIndex(x => x.identifier == identifier);
+                        int index = database.jobList.FindIndex(x => x.identifier == identifier);
 
                         if (index != -1)
                         {
-                            dbf.JobName = job.jobList[index].name;
-                            dbf.StartJob = job.jobList[index].startJob;
-                            dbf.StopJob = job.jobList[index].stopJob;
+                            dbf.JobName = database.jobList[index].name;
+                            dbf.StartJob = database.jobList[index].startJob;
+                            dbf.StopJob = database.jobList[index].stopJob;
 
                             break;
                         }

@@ -121,7 +121,7 @@ namespace dorderex
                             DateTime dt;
                             int newLastId = -1;
                             int tempTheHighestId = 0;
-                            int ajtn = 0;
+                            int recordIndex = 0;
 
                             if (db.ReadDataLineAllChannels(lastId, channelList, exportModifiedData, out aRecord, out dt, out newLastId, out tempTheHighestId))
                             {
@@ -134,24 +134,24 @@ namespace dorderex
                                 s = new dmslib.DatabaseFileManager.MedcoDataFormat();
                                 s.dateTime = dt;
                                 if (coiledTubingSettings.Channels[0].isEnabled)
-                                    s.depth = aRecord[ajtn++];
+                                    s.depth = aRecord[recordIndex++];
                                 else s.depth = 0;
                                 if (coiledTubingSettings.Channels[1].isEnabled)
-                                    s.tubePressure= aRecord[ajtn++];
+                                    s.tubePressure= aRecord[recordIndex++];
                                 else s.tubePressure = 0;
                                 if (coiledTubingSettings.Channels[2].isEnabled)
-                                    s.wellHeadPressure = aRecord[ajtn++];
+                                    s.wellHeadPressure = aRecord[recordIndex++];
                                 else s.wellHeadPressure = 0;
                                 if (coiledTubingSettings.Channels[3].isEnabled)
                                 {
-                                    float heavyWeight = aRecord[ajtn++];
+                                    float heavyWeight = aRecord[recordIndex++];
                                     if (coiledTubingSettings.Channels[3].IsInverted)
                                         heavyWeight = -1 * heavyWeight;
                                     if (coiledTubingSettings.Channels[4].isEnabled == false)
                                         s.weight = heavyWeight;
                                     else
                                     {
-                                        float lightWeight = aRecord[ajtn++];
+                                        float lightWeight = aRecord[recordIndex++];
                                         if (coiledTubingSettings.Channels[4].IsInverted)
                                             lightWeight = -1 * lightWeight;
                                         s.weight = heavyWeight - lightWeight;
@@ -159,22 +159,22 @@ namespace dorderex
                                 }
                                 else s.weight = 0;
                                 if (coiledTubingSettings.Channels[5].isEnabled)
-                                    s.pumpRate = aRecord[ajtn++];
+                                    s.pumpRate = aRecord[recordIndex++];
                                 else s.pumpRate = 0;
                                 if (coiledTubingSettings.Channels[6].isEnabled)
-                                    s.pumpTotal = aRecord[ajtn++];
+                                    s.pumpTotal = aRecord[recordIndex++];
                                 else s.pumpTotal = 0;
                                 if (coiledTubingSettings.Channels[7].isEnabled)
-                                    s.n2Rate = aRecord[ajtn++];
+                                    s.n2Rate = aRecord[recordIndex++];
                                 else s.n2Rate = 0;
                                 if (coiledTubingSettings.Channels[8].isEnabled)
-                                    s.n2Total = aRecord[ajtn++];
+                                    s.n2Total = aRecord[recordIndex++];
                                 else s.n2Total = 0;
                                 if (coiledTubingSettings.Channels[9].isEnabled)
-                                    s.flowbackRate = aRecord[ajtn++];
+                                    s.flowbackRate = aRecord[recordIndex++];
                                 else s.flowbackRate = 0;
                                 if (coiledTubingSettings.Channels[10].isEnabled)
-                                    s.speed = aRecord[ajtn++];
+                                    s.speed = aRecord[recordIndex++];
                                 else s.speed = 0; 
                                 
                                 if (isArchiveJob)

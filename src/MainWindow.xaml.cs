@@ -92,7 +92,7 @@ namespace dorderex
                         if (arg.Length > Constants.CONNECTEDSERVER.Length)
                         {
                             string ips = arg.Remove(0, Constants.CONNECTEDSERVER.Length);
-                            AddToserverIpList(ips);
+                            AddToServerIpList(ips);
                         }
                     }
                 }
@@ -242,8 +242,8 @@ namespace dorderex
             {
                 List<ServerIpAndPortType> serverList = null;
                 serverList = DB.GetServerList(Environment.MachineName, primaryServer, secondaryServer, serverIpList, mainData.SQLServerName);
-                ReadDatabases x = new ReadDatabases(dbList, serverList, mainData, dictionary);
-                dbList = x.ShowWindow(this, out currentDbIndex, out currentJobIndex);
+                ReadDatabases readDatabases = new ReadDatabases(dbList, serverList, mainData, dictionary);
+                dbList = readDatabases.ShowWindow(this, out currentDbIndex, out currentJobIndex);
             }
             catch (Exception ex)
             {
@@ -276,7 +276,7 @@ namespace dorderex
             }
         }
 
-        private void AddToserverIpList(string ip)
+        private void AddToServerIpList(string ip)
         {
             try
             {
@@ -413,8 +413,8 @@ namespace dorderex
                 ChannelViewType channel = lddata.coiledTubingSettings.Channels[i].ChannelData;
                 if (channel != null)
                 {
-                    int i1 = job.unitList.FindIndex(x => x.connection == channel.unitConnection);
-                    if (i1 == -1)
+                    int unitIndex = job.unitList.FindIndex(x => x.connection == channel.unitConnection);
+                    if (unitIndex == -1)
                     {
                         allOk = false;
                         if (missedChannels != "") missedChannels += "," + Environment.NewLine;
@@ -422,8 +422,8 @@ namespace dorderex
                     }
                     else
                     {
-                        int i2 = job.unitList[i1].channelList.FindIndex(x => x.name == channel.channelName);
-                        if (i2 == -1)
+                        int channelIndex = job.unitList[unitIndex].channelList.FindIndex(x => x.name == channel.channelName);
+                        if (channelIndex == -1)
                         {
                             allOk = false;
                             if (missedChannels != "") missedChannels += "," + Environment.NewLine;
@@ -436,10 +436,10 @@ namespace dorderex
                                 serverIp = dbList[currentDbIndex].ip,
                                 serverPort = dbList[currentDbIndex].port,
                                 identifier = dbList[currentDbIndex].jobList[currentJobIndex].identifier,
-                                unitConnection = dbList[currentDbIndex].jobList[currentJobIndex].unitList[i1].connection,
-                                unitName = dbList[currentDbIndex].jobList[currentJobIndex].unitList[i1].nameUser,
-                                channelName = dbList[currentDbIndex].jobList[currentJobIndex].unitList[i1].channelList[i2].name,
-                                channelNameUser = dbList[currentDbIndex].jobList[currentJobIndex].unitList[i1].channelList[i2].nameUser,
+                                unitConnection = dbList[currentDbIndex].jobList[currentJobIndex].unitList[unitIndex].connection,
+                                unitName = dbList[currentDbIndex].jobList[currentJobIndex].unitList[unitIndex].nameUser,
+                                channelName = dbList[currentDbIndex].jobList[currentJobIndex].unitList[unitIndex].channelList[channelIndex].name,
+                                channelNameUser = dbList[currentDbIndex].jobList[currentJobIndex].unitList[unitIndex].channelList[channelIndex].nameUser,
                                 channelUnitName = channel.channelUnitName,
                                 channelUnitNameUser = channel.channelUnitNameUser,
 
@@ -464,9 +464,9 @@ namespace dorderex
 
         private void btnGeneratedFiles_Click(object sender, RoutedEventArgs e)
         {
-            CreatedDatabaseFiles x = new CreatedDatabaseFiles(dbList, dictionary);
-            x.Owner = this;
-            x.Show();
+            CreatedDatabaseFiles createdDatabaseFiles = new CreatedDatabaseFiles(dbList, dictionary);
+            createdDatabaseFiles.Owner = this;
+            createdDatabaseFiles.Show();
         }
 
         private void btnSettings_Click(object sender, RoutedEventArgs e)
@@ -510,7 +510,7 @@ namespace dorderex
                 FACT.Start();
                 btnStartFact.IsEnabled = false;
 
-                Task task_FactChecker = new Task(() =>
+                Task factChecker = new Task(() =>
                 {
                     System.Threading.Thread.Sleep(2000);
                     this.Dispatcher.BeginInvoke(new Action(() =>
@@ -528,7 +528,7 @@ namespace dorderex
                         FACT.Dispose();
                     }));
                 });
-                task_FactChecker.Start();
+                factChecker.Start();
             }
         }
     }

@@ -19,9 +19,9 @@ namespace dorderex
             InitializeComponent();
             this.dataWriterPort = dataWriterPort;
 
-            this.dataWriterPort.dataSent += new DataWriterPort.DataSent(ucdst_dataSent);
-            this.dataWriterPort.dataSenderStatus += new DataWriterPort.DataSenderStatus(ucdst_dataSenderStatus);
-            this.dataWriterPort.dataCnt += new DataWriterPort.DataCnt(ucdst_dataCnt);
+            this.dataWriterPort.dataSent += new DataWriterPort.DataSent(dataWriterPort_dataSent);
+            this.dataWriterPort.dataSenderStatus += new DataWriterPort.DataSenderStatus(dataWriterPort_dataSenderStatus);
+            this.dataWriterPort.dataCnt += new DataWriterPort.DataCnt(dataWriterPort_dataCnt);
             this.timer.Tick += new EventHandler(Timer_Tick);
              this.timer.Interval = TimeSpan.FromSeconds(0.01);
         }
@@ -31,7 +31,7 @@ namespace dorderex
             tbDatabaseFilename.Text = dataWriterPort.DatabaseFilename;
         }
 
-        void ucdst_dataCnt(string cnt)
+        void dataWriterPort_dataCnt(string cnt)
         {
             lblCnt.Dispatcher.Invoke(new Action(() =>
             {
@@ -39,7 +39,7 @@ namespace dorderex
             }));
         }
 
-        void ucdst_dataSenderStatus(string status)
+        void dataWriterPort_dataSenderStatus(string status)
         {
             lblStatus.Dispatcher.Invoke(new Action(() =>
             {
@@ -47,7 +47,7 @@ namespace dorderex
             }));
         }
 
-        void ucdst_dataSent()
+        void dataWriterPort_dataSent()
         {
             StartAnimation();
         }
