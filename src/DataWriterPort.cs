@@ -117,7 +117,7 @@ namespace dorderex
                                 }
                             }
 
-                            List<float> aRecord = new List<float>();
+                            List<float> aRecord;
                             DateTime dt;
                             int newLastId = -1;
                             int tempTheHighestId = 0;
@@ -130,8 +130,7 @@ namespace dorderex
                                 sent = lastId;
                                 dataSent();
 
-                                dmslib.DatabaseFileManager.MedcoDataFormat s;
-                                s = new dmslib.DatabaseFileManager.MedcoDataFormat();
+                                dmslib.DatabaseFileManager.MedcoDataFormat s = new dmslib.DatabaseFileManager.MedcoDataFormat();
                                 s.dateTime = dt;
                                 if (coiledTubingSettings.Channels[0].isEnabled)
                                     s.depth = aRecord[recordIndex++];

@@ -69,8 +69,7 @@ namespace dorderex
                         {
                             try
                             {
-                                string ps = arg.Remove(0, Constants.PRIMARYSERVER.Length);
-                                primaryServer = ps;
+                                primaryServer = arg.Remove(0, Constants.PRIMARYSERVER.Length);
                             }
                             catch { }
                         }
@@ -81,8 +80,7 @@ namespace dorderex
                         {
                             try
                             {
-                                string ss = arg.Remove(0, Constants.SECONDARYSERVER.Length);
-                                secondaryServer = ss;
+                                secondaryServer = arg.Remove(0, Constants.SECONDARYSERVER.Length);
                             }
                             catch { }
                         }
@@ -240,8 +238,7 @@ namespace dorderex
             Stop();
             try
             {
-                List<ServerIpAndPortType> serverList = null;
-                serverList = DB.GetServerList(Environment.MachineName, primaryServer, secondaryServer, serverIpList, mainData.SQLServerName);
+                List<ServerIpAndPortType> serverList = DB.GetServerList(Environment.MachineName, primaryServer, secondaryServer, serverIpList, mainData.SQLServerName);
                 ReadDatabases readDatabases = new ReadDatabases(dbList, serverList, mainData, dictionary);
                 dbList = readDatabases.ShowWindow(this, out currentDbIndex, out currentJobIndex);
             }
@@ -325,18 +322,10 @@ namespace dorderex
                 GoToSettings();
                 return;
             }
-            else
+            else if (!lddata.coiledTubingSettings.Channels.Exists(x => x.isEnabled))
             {
-                bool find = false;
-                if (lddata.coiledTubingSettings.Channels.Exists(x => x.isEnabled))
-                {
-                    find = true;
-                }
-                if (!find)
-                {
-                    GoToSettings();
-                    return;
-                }
+                GoToSettings();
+                return;
             }
 
             List<ChannelViewType> channelList = null;
@@ -352,11 +341,10 @@ namespace dorderex
 
             if (CheckData(out channelList))
             {
-                ucDataGeneratorField dataGeneratorField2 = lvInstances.Items[0] as ucDataGeneratorField;
                 if (state != DataGeneratorStates.started)
                 {
                     state = DataGeneratorStates.started;
-                    dataGeneratorField2.dataWriterPort.Start(channelList);
+                    dataGeneratorField.dataWriterPort.Start(channelList);
                     btnStart.Background = System.Windows.Media.Brushes.Green;
                     btnStart.Opacity = 1;
                     btnStop.Background = System.Windows.Media.Brushes.LightGray;
@@ -375,8 +363,7 @@ namespace dorderex
         {
             if (currentDbIndex == -1 || currentJobIndex == -1) return;
 
-            ucDataGeneratorField dataGeneratorField = null;
-            dataGeneratorField = lvInstances.Items[0] as ucDataGeneratorField;
+            ucDataGeneratorField dataGeneratorField = lvInstances.Items[0] as ucDataGeneratorField;
 
             if (state == DataGeneratorStates.started)
             {
@@ -447,7 +434,7 @@ namespace dorderex
                                 B0 = channel.B0,
                                 A1 = channel.A1,
                                 B1 = channel.B1
-                            }); ;
+                            });
                         }
                     }
                 }

@@ -148,7 +148,7 @@ namespace dorderex
 
         private void RefreshChannelList()
         {
-            dmslib.JobType job = (dbList[currentDbIndex].jobList[currentJobIndex] as dmslib.JobType);
+            dmslib.JobType job = dbList[currentDbIndex].jobList[currentJobIndex];
             lvChannels.Items.Clear();
 
             for (int i = 0; i < coiledTubingSettings.Channels.Count; i++)
@@ -178,8 +178,7 @@ namespace dorderex
 
                     if (tHeavyWeight.cbChannel == checkBox)
                     {
-                        bool? isCbChannelChecked = tHeavyWeight.cbChannel.IsChecked;
-                        if (isCbChannelChecked == false)
+                        if (tHeavyWeight.cbChannel.IsChecked == false)
                         {
                             tLightWeight.cbChannel.IsChecked = false;
                             coiledTubingSettings.Channels[4].isEnabled = false;
@@ -187,8 +186,7 @@ namespace dorderex
                     }
                     else if (tLightWeight.cbChannel == checkBox)
                     {
-                        bool? isCbChannelChecked = tLightWeight.cbChannel.IsChecked;
-                        if (isCbChannelChecked == true)
+                        if (tLightWeight.cbChannel.IsChecked == true)
                         {
                             tHeavyWeight.cbChannel.IsChecked = true;
                             coiledTubingSettings.Channels[3].isEnabled = true;
